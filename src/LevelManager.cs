@@ -77,10 +77,9 @@ public class LevelManager : MonoBehaviour
             PlayerPrefs.SetInt("ContinueFlag", 1);
             _useLevel = 1;
             GameManagerScript.Instance.Data.Level = 1;
-            // InvokeLoadLevel saves and raises OnLoadLevel, which this object listens to.
-            // SetupLevel therefore runs again inside this call, and that nested run sees the flag
-            // already at 1.
-            GameManagerScript.Instance.InvokeLoadLevel(GameManagerScript.Instance.Data.Level);
+            // Saves the reset level. Raising OnLoadLevel here would run SetupLevel again inside
+            // this call, setting the level up twice.
+            GameManagerScript.Instance.SaveData();
         }
         else
             _useLevel = GameManagerScript.Instance.Data.Level;
