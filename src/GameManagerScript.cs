@@ -107,14 +107,14 @@ public class GameManagerScript : MonoBehaviour
 
     /// <summary>
     /// Only gains count toward the lifetime total and best score. The best-score check compares
-    /// this single gain, not the run total. Handlers receive the delta, not the new total.
+    /// the run total after this gain. Handlers receive the delta, not the new total.
     /// </summary>
     public void AddScore(int level, int score)
     {
         if (score > 0)
         {
             Data.ScoreTotal += score;
-            Data.CheckBestScore(level, score);
+            Data.CheckBestScore(level, DataTemp.Score + score);
         }
 
 
