@@ -97,7 +97,7 @@ namespace UnityEngine
                 Refresh(t.gameObject);
         }
 
-        static bool Live(Component c) => !c.destroyed && c.gameObject.activeInHierarchy;
+        internal static bool Live(Component c) => !c.destroyed && c.gameObject.activeInHierarchy;
 
         internal static void Send(Component c, string message, params object[] args)
         {
@@ -123,15 +123,20 @@ namespace UnityEngine
                     c.awoken = true;
                     Send(c, "Awake");
                 }
-                if (on != c.enabled)
-                {
-                    c.enabled = on;
-                    (c as MonoBehaviour)?.StopAllCoroutines();
-                    Send(c, on ? "OnEnable" : "OnDisable");
-                }
+                Enable(c, on);
             }
             foreach (var t in g.transform.children.ToArray())
                 Refresh(t.gameObject);
+        }
+
+        /// <summary>OnEnable or OnDisable when the state changes; either stops the coroutines.</summary>
+        static void Enable(Component c, bool on)
+        {
+            if (on == c.enabled)
+                return;
+            c.enabled = on;
+            (c as MonoBehaviour)?.StopAllCoroutines();
+            Send(c, on ? "OnEnable" : "OnDisable");
         }
 
         static void Kill(Object obj)
@@ -144,12 +149,7 @@ namespace UnityEngine
                     Kill(t.gameObject);
                 foreach (var c in g.components)
                 {
-                    if (c.enabled)
-                    {
-                        c.enabled = false;
-                        (c as MonoBehaviour)?.StopAllCoroutines();
-                        Send(c, "OnDisable");
-                    }
+                    Enable(c, false);
                     if (c.awoken)
                         Send(c, "OnDestroy");
                     c.destroyed = true;
@@ -210,7 +210,7 @@ namespace UnityEngine
         public static void Destroy(Object obj, float t = 0.0f) => Engine.Doom(obj, t);
 
         public static T FindObjectOfType<T>() where T : Object =>
-            Engine.all.Where(c => !c.destroyed && c.gameObject.activeInHierarchy).OfType<T>().FirstOrDefault();
+            Engine.all.Where(Engine.Live).OfType<T>().FirstOrDefault();
 
         /// <summary>
         /// Copies a GameObject's hierarchy and its components' fields. References into the original
