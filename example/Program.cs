@@ -42,14 +42,15 @@ public static class Scenes
 
     static AudioClip Clip(string name, float length = 0.3f) => new AudioClip(name, length);
 
+    /// <summary>The button sounds of both menus: Play, OK, Cancel and PanelChange.</summary>
+    static (AudioClip, AudioClip, AudioClip, AudioClip) ButtonClips() =>
+        (Clip("play"), Clip("ok"), Clip("cancel"), Clip("panel change"));
+
     static void MainMenu()
     {
         var ui = Add<UIManager>("UIManager");
         ui.Source = ui.gameObject.AddComponent<AudioSource>();
-        ui.Play = Clip("play");
-        ui.OK = Clip("ok");
-        ui.Cancel = Clip("cancel");
-        ui.PanelChange = Clip("panel change");
+        (ui.Play, ui.OK, ui.Cancel, ui.PanelChange) = ButtonClips();
         ui.Mixer = new AudioMixer { name = "Mixer" };
         ui.PanelMain = Panel("PanelMain", true);
         ui.PanelSettings = Panel("PanelSettings");
@@ -92,10 +93,7 @@ public static class Scenes
 
         var play = Add<UIManagerPlay>("UIManagerPlay");
         play.Source = play.gameObject.AddComponent<AudioSource>();
-        play.Play = Clip("play");
-        play.OK = Clip("ok");
-        play.Cancel = Clip("cancel");
-        play.PanelChange = Clip("panel change");
+        (play.Play, play.OK, play.Cancel, play.PanelChange) = ButtonClips();
         play.ScoreText = Ui<Text>("ScoreText");
         play.BestScoreText = Ui<Text>("BestScoreText");
         play.NeedScoreText = Ui<Text>("NeedScoreText");
