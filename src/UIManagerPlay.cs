@@ -125,9 +125,12 @@ public class UIManagerPlay : MonoBehaviour
         // A new level starts at zero, so the score text is reset before the rest is filled in.
         UpdateScoreText(0);
 
-        // With no stored best for this level, the previous best text is left unchanged.
+        // With no stored best for this level, the best score shows 0.
         if (GameManagerScript.Instance.Data.BestScores.ContainsKey(level)){
             UpdateBestScoreText(GameManagerScript.Instance.Data.BestScores[level]);
+        }
+        else{
+            UpdateBestScoreText(0);
         }
         UpdateNeedScoreText(GameManagerScript.Instance.DataTemp.TargetScore);
 
