@@ -81,13 +81,13 @@ public class LaunchScore : MonoBehaviour
 
             // Removals go into a copy, because the Where enumerates _remaining and changing it
             // mid-enumeration would throw.
-            List<float> tempR = new List<float>(_remaining);
+            List<float> stillRemaining = new List<float>(_remaining);
             foreach (var item in _remaining.Where(x => x < (diff + 1)))
             {
-				tempR.Remove(item);
+				stillRemaining.Remove(item);
 				Launch();
             }
-            _remaining = tempR;
+            _remaining = stillRemaining;
         }
     }
 }
