@@ -83,16 +83,16 @@ public class ScoreCollider : MonoBehaviour
 		if (collision.gameObject.tag != "HitPoint")
 			return;
 
-		IsActive();
+		Activate();
 	}
 
 	void OnTriggerEnter(Collider other)
 	{
 		if (other.tag == "HitPoint")
-			IsActive();
+			Activate();
 	}
 
-	void IsActive()
+	void Activate()
 	{
 		ShowHighlight.SetActive(true);
 		Activation = true;
