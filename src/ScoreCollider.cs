@@ -20,7 +20,7 @@ public class ScoreCollider : MonoBehaviour
 	public AudioClip FailureSFX;
 	public AudioSource AudioSourceElement;
 
-	Material _tMaterial;
+	Material _ownMaterial;
 	public float BaseScore = 1000;
 	public KeyCode KeyCodeCheck = KeyCode.Alpha1;
 	public Color MeshColor = Color.white;
@@ -33,8 +33,8 @@ public class ScoreCollider : MonoBehaviour
 
 		AudioSourceElement = GetComponent<AudioSource>();
 		// Own material copy, so each ball's colour is independent. It is destroyed in OnDestroy.
-		_tMaterial = new Material(MeshRendererElement.material);
-		MeshRendererElement.material = _tMaterial;
+		_ownMaterial = new Material(MeshRendererElement.material);
+		MeshRendererElement.material = _ownMaterial;
 		MeshRendererElement.material.color = MeshColor;
 
         LeanTween.move(this.gameObject, MidPoint.transform, 0.5f);
@@ -45,7 +45,7 @@ public class ScoreCollider : MonoBehaviour
 	void OnDestroy()
 	{
 		BallRegistry.RemoveElement(this);
-		Destroy(_tMaterial);
+		Destroy(_ownMaterial);
 	}
 
 	void Update()
